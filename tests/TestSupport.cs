@@ -24,8 +24,9 @@ public class FreshDomain : MarshalByRefObject
     public void Invoke(Action test)
     {
         string currentFolder = Environment.CurrentDirectory;
+        string tempFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
         // An empty folder whose parent has no Receiver/, so the relative fallbacks find nothing.
-        Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "cwd")).FullName;
+        Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(tempFolder, "cwd")).FullName;
         try
         {
             test();
@@ -38,6 +39,7 @@ public class FreshDomain : MarshalByRefObject
         finally
         {
             Environment.CurrentDirectory = currentFolder;
+            Directory.Delete(tempFolder, true);
         }
     }
 }
