@@ -13,8 +13,8 @@ using Flags = FeatureFlagDotNetHelper.FeatureFlagDotNetHelper;
 public class SentryCrashReportingTests : IDisposable
 {
     private const string policyKey = @"SOFTWARE\Policies\Obrotro\ICA Client\Compliance\Disable3rdPartyData";
-    // An installation records its folder under the install key; the flag helper is found there.
     private readonly FlagFile flagFile = new FlagFile("SentryCrashReporting=1\n");
+    // An installation records its folder under the install key; the flag helper is found there.
     private readonly RegistryValue installFolder = new RegistryValue(Registry.LocalMachine, Flags.CWARegistryLocation, Flags.CWALaunchLocation, FlagFile.InstallFolder);
 
     public SentryCrashReportingTests()
