@@ -26,9 +26,11 @@ public class FeatureFlagTests
     }
 
     [Fact]
-    public void InitLoadsTheLibraryFromTheFolderGiven()
+    public void InitLoadsTheLibraryFromTheFolderGivenElseFromBesideTheProgram()
     {
         FreshDomain.Run(() => Assert.True(Flags.GetFeatureFlagHelper().Init(FlagFile.ReceiverFolder)));
+        // The current folder is not the program's and holds no library.
+        FreshDomain.Run(() => Assert.True(Flags.GetFeatureFlagHelper().Init(Environment.CurrentDirectory)), true);
     }
 
     [Fact]

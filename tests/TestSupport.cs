@@ -4,13 +4,16 @@ using Microsoft.Win32;
 
 /// <summary>
 /// FeatureFlagDotNetHelper is a process-wide singleton that stays bound once loaded, so a test of
-/// loading runs in a new AppDomain, where nothing has bound it yet.
+/// loading runs in a new AppDomain, where nothing has bound it yet. The domain's own folder is an
+/// empty one, with no library beside it, unless the test asks for the output folder; its
+/// assemblies load from the output folder either way.
 /// </summary>
 public class FreshDomain : MarshalByRefObject
 {
-    public static void Run(Action test)
+    public static void Run(Action test, bool besideTheLibrary = false)
     {
-        AppDomain domain = AppDomain.CreateDomain("fresh", null, new AppDomainSetup { ApplicationBase = FlagFile.InstallFolder });
+        string appFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        AppDomain domain = AppDomain.CreateDomain("fresh", null, new AppDomainSetup { ApplicationBase = besideTheLibrary ? FlagFile.InstallFolder : Directory.CreateDirectory(appFolder).FullName, PrivateBinPath = FlagFile.InstallFolder });
         try
         {
             ((FreshDomain)domain.CreateInstanceAndUnwrap(typeof(FreshDomain).Assembly.FullName, typeof(FreshDomain).FullName)).Invoke(test);
@@ -18,6 +21,8 @@ public class FreshDomain : MarshalByRefObject
         finally
         {
             AppDomain.Unload(domain);
+            if (Directory.Exists(appFolder))
+                Directory.Delete(appFolder, true);
         }
     }
 

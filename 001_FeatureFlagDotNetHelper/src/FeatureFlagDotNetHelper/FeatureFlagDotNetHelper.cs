@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Text;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
@@ -171,11 +172,10 @@ namespace FeatureFlagDotNetHelper
                 // example "C:\App\" gives "C:\App\Receiver\FeatureFlagHelper.dll".
                 if (path == "")
                 {
-                    // GetInstallPath returns "" on any failure, which leaves a relative
-                    // "Receiver\FeatureFlagHelper.dll" that resolves through the normal DLL search
-                    // order.
+                    // GetInstallPath returns "" on any failure, which leaves
+                    // "Receiver\FeatureFlagHelper.dll" in the application's own folder.
                     CwaFolder = GetInstallPath();
-                    FF_PATH = CwaFolder + FeatureFlagDotNetHelper.Receiver + FeatureFlagHelperDLL;
+                    FF_PATH = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, CwaFolder + FeatureFlagDotNetHelper.Receiver + FeatureFlagHelperDLL);
                     _hFeatureFlagHelper = LoadLibrary(FF_PATH);
                 }
                 else
@@ -184,14 +184,14 @@ namespace FeatureFlagDotNetHelper
                     _hFeatureFlagHelper = LoadLibrary(FF_PATHwithPath);
                 }
 
-                // Fallback relative paths depend on the current directory and the DLL search
-                // order. A parent folder is tried first, then a subfolder.
+                // The fallbacks are taken from the application's own folder, not the current folder
+                // or the DLL search order. A parent folder is tried first, then a subfolder.
                 if (_hFeatureFlagHelper == IntPtr.Zero)
                 {
-                    _hFeatureFlagHelper = LoadLibrary(@"..\Receiver\FeatureFlagHelper.dll");
+                    _hFeatureFlagHelper = LoadLibrary(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"..\Receiver\FeatureFlagHelper.dll"));
                     if (_hFeatureFlagHelper == IntPtr.Zero)
                     {
-                        _hFeatureFlagHelper = LoadLibrary(@"Receiver\FeatureFlagHelper.dll");
+                        _hFeatureFlagHelper = LoadLibrary(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Receiver\FeatureFlagHelper.dll"));
                     }
                 }
 
