@@ -37,6 +37,12 @@ public class G11nFormatterTests
     }
 
     [Fact]
+    public void ShortenAloneShortensWithNoDecimals()
+    {
+        Assert.Equal("5K", Format("{{format 5000 \"decimal\" \"shorten\"}}", "en-US"));
+    }
+
+    [Fact]
     public void DatesAndTimesAreShownInTheTimeZoneWithTheUsersFormats()
     {
         const string utc = "\"2024-03-05T18:30:00Z\"";

@@ -43,7 +43,7 @@ namespace G11nSDK {
         /// <returns></returns>
         protected override string Convert(double number, string option) {
             // Option grammar: "3" gives three decimals, "3,shorten" abbreviates with three
-            // decimals, empty gives default "N".
+            // decimals, "shorten" abbreviates with none, empty gives default "N".
             if(option == null) {
                 option = string.Empty;
             }
@@ -58,7 +58,7 @@ namespace G11nSDK {
                 }
                 string fmt = string.Format("N{0}", digits);
                 if (optionStrings.Length == 1) {
-                    return number.ToString(fmt, this.numberFormat);
+                    return SHORTEN.Equals(optionStrings[0]) ? ComputeAverage(number, fmt) : number.ToString(fmt, this.numberFormat);
                 } else if(optionStrings.Length == 2 && SHORTEN.Equals(optionStrings[1])) {
                     return ComputeAverage(number, fmt);
                 } else {
