@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Threading;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
 
@@ -114,8 +115,8 @@ namespace FeatureFlagDotNetHelper
         #region Supporting Functions
 
         /// <summary>
-        /// HKLM is checked before HKCU. If the HKLM key exists but has no InstallFolder value, the
-        /// null ToString throws, "" is returned, and HKCU is never read.
+        /// HKLM is checked before HKCU; an HKLM key with no InstallFolder value leaves it to HKCU.
+        /// "" is returned when neither holds the value.
         /// </summary>
         private string GetInstallPath()
         {
@@ -124,7 +125,7 @@ namespace FeatureFlagDotNetHelper
                 string InstallFolderPath = "";
                 using (RegistryKey Key = Registry.LocalMachine.OpenSubKey(CWARegistryLocation))
                 {
-                    if (Key != null)
+                    if (Key != null && Key.GetValue(CWALaunchLocation) != null)
                         InstallFolderPath = Key.GetValue(CWALaunchLocation).ToString();
                     else
                     {
@@ -263,14 +264,13 @@ namespace FeatureFlagDotNetHelper
         #region public members
 
         /// <summary>
-        /// Lazy singleton with no lock. Two threads calling this at the same moment can each create
-        /// an instance, and one of them is then dropped.
+        /// Lazy singleton. Two threads calling this at the same moment get the same instance.
         /// </summary>
         public static FeatureFlagDotNetHelper GetFeatureFlagHelper()
         {
             if (_ClassInstance == null)
             {
-                _ClassInstance = new FeatureFlagDotNetHelper();
+                Interlocked.CompareExchange(ref _ClassInstance, new FeatureFlagDotNetHelper(), null);
             }
             return _ClassInstance;
         }
