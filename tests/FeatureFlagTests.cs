@@ -30,7 +30,7 @@ public class FeatureFlagTests
     {
         FreshDomain.Run(() => Assert.True(Flags.GetFeatureFlagHelper().Init(FlagFile.ReceiverFolder)));
         // The current folder is not the program's and holds no library.
-        FreshDomain.Run(() => Assert.True(Flags.GetFeatureFlagHelper().Init(Environment.CurrentDirectory)), true);
+        FreshDomain.Run(() => Assert.True(Flags.GetFeatureFlagHelper().Init(Environment.CurrentDirectory)), besideTheLibrary: true);
     }
 
     [Fact]

@@ -12,8 +12,8 @@ public class FreshDomain : MarshalByRefObject
 {
     public static void Run(Action test, bool besideTheLibrary = false)
     {
-        string appFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-        AppDomain domain = AppDomain.CreateDomain("fresh", null, new AppDomainSetup { ApplicationBase = besideTheLibrary ? FlagFile.InstallFolder : Directory.CreateDirectory(appFolder).FullName, PrivateBinPath = FlagFile.InstallFolder });
+        string appFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+        AppDomain domain = AppDomain.CreateDomain("fresh", null, new AppDomainSetup { ApplicationBase = besideTheLibrary ? FlagFile.InstallFolder : appFolder, PrivateBinPath = FlagFile.InstallFolder });
         try
         {
             ((FreshDomain)domain.CreateInstanceAndUnwrap(typeof(FreshDomain).Assembly.FullName, typeof(FreshDomain).FullName)).Invoke(test);
@@ -21,8 +21,7 @@ public class FreshDomain : MarshalByRefObject
         finally
         {
             AppDomain.Unload(domain);
-            if (Directory.Exists(appFolder))
-                Directory.Delete(appFolder, true);
+            Directory.Delete(appFolder, true);
         }
     }
 
