@@ -58,9 +58,9 @@ namespace G11nSDK {
                 }
                 string fmt = string.Format("N{0}", digits);
                 if (optionStrings.Length == 1) {
-                    return SHORTEN.Equals(optionStrings[0]) ? ComputeAverage(number, fmt) : number.ToString(fmt, this.numberFormat);
+                    return SHORTEN.Equals(optionStrings[0]) ? Shorten(number, fmt) : number.ToString(fmt, this.numberFormat);
                 } else if(optionStrings.Length == 2 && SHORTEN.Equals(optionStrings[1])) {
-                    return ComputeAverage(number, fmt);
+                    return Shorten(number, fmt);
                 } else {
                     //if input does not satisfy the format, the fromatter just format it as a normalized formatter. (E.g. 3,hello, , 2, 3,)
                     return number.ToString("N", this.numberFormat);
@@ -71,13 +71,13 @@ namespace G11nSDK {
 
 
         /// <summary>
-        /// Avearge number format. 5000 => 5K ,2500000 => 2.5M
+        /// Shortened number format. 5000 => 5K ,2500000 => 2.5M
         /// It computes number for each locale and returns it.
         /// </summary>
         /// <param name="number"> The number which should be formatted</param>
         /// <param name="fmt">standard number format. For example, if input number is 1000000.12345, and number value is NO, the return value is 1M. (fmt="N0")</param>
         /// <returns></returns>
-        private string ComputeAverage(double number, string fmt) {
+        private string Shorten(double number, string fmt) {
             string[] abbreviation;
             CultureInfo current = Culture;
             // Walks up the parent chain, e.g. fr-CA to fr; InvariantCulture is its own parent and
