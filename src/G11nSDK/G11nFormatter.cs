@@ -123,9 +123,8 @@ namespace G11nSDK {
         /// Unknown types leave formatter null; then the placeholder is used if given, otherwise the
         /// raw value.
         /// </summary>
-        private static string GetFormattedString(string type, string value, string option, string placeholder, CultureInfo culture, TimeZoneInfo timezone, G11nUserPreferences preferences) {
+        private static string GetFormattedString(string type, string value, string option, string placeholder, CultureInfo culture, TimeZoneInfo timezone, G11nUserPreferences pref) {
             Formatter formatter = null;
-            G11nUserPreferences pref = preferences;
             switch(type) {
                 case "date":
                     // An empty preference format makes the formatter fall back to the culture's

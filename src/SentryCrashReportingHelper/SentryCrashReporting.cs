@@ -101,10 +101,8 @@ namespace SentryCrashReportingHelper
         /// </summary>
         private bool IsSentryDisabled()
         {
-        bool isSentryDisabled = false;
-            RegistryKey registryKeyBasePath = null;
-            registryKeyBasePath = registryServices.OpenSubKey(disableThirdPartyRegPath, RegistryBase.LocalMachine);
-            isSentryDisabled = registryServices.GetBoolValue(registryKeyBasePath, disableThirdPartyKey, "false", true);
+            RegistryKey registryKeyBasePath = registryServices.OpenSubKey(disableThirdPartyRegPath, RegistryBase.LocalMachine);
+            bool isSentryDisabled = registryServices.GetBoolValue(registryKeyBasePath, disableThirdPartyKey, "false", true);
 
             if(!isSentryDisabled)
             {
