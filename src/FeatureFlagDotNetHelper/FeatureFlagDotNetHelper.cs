@@ -157,7 +157,7 @@ namespace FeatureFlagDotNetHelper
             IntPtr MethodAdressIcaFileInMemory, MethodAdressSendNetworkInfoToCAS;
             IntPtr MethodAdressAuthmanHTTPRedirection, MethodAdressUserAgentController, MethodAdressTokenStoring, MethodAdressProxyAuthUIDlg;
 
-            // All fourteen delegates are bound together or not at all, so a fully bound instance
+            // All thirteen delegates are bound together or not at all, so a fully bound instance
             // skips reloading. A failed earlier attempt leaves them null and the next call tries
             // again.
             if (_hFeatureFlagHelper != IntPtr.Zero && _ptrisFeatureEnabledHandler != null && _ptrisLongLivedTokenEnabledHandler != null && _ptrisAuthmanLiteEnabledHandler != null && _ptrisConnectionLeaseEnabledHandler != null && _ptrgetFeatureFlagStringValueHandler != null && _ptrgetFeatureFlagDwordValueHandler != null && _ptrisSentryCrashReportingEnabledHandler != null && _ptrisIcaFileInMemoryEnabledHandler != null
